@@ -85,7 +85,7 @@ public static class Harness
 // A local HTTP server on 127.0.0.1 that the WWW redirect setting points the game's URLs at.
 public sealed class LocalServer : IDisposable
 {
-	readonly HttpListener listener = new HttpListener();
+	readonly HttpListener listener;
 	public readonly Dictionary<string, string> Files = new Dictionary<string, string>();
 	public readonly List<string> Posts = new List<string>();
 	public readonly string Prefix;
@@ -97,11 +97,12 @@ public sealed class LocalServer : IDisposable
 			try
 			{
 				Prefix = "http://127.0.0.1:" + port + "/";
+				listener = new HttpListener();
 				listener.Prefixes.Add(Prefix);
 				listener.Start();
 				break;
 			}
-			catch (HttpListenerException) { listener.Prefixes.Clear(); }
+			catch (HttpListenerException) { }
 		}
 		new Thread(Serve) { IsBackground = true }.Start();
 	}
