@@ -12,15 +12,8 @@ public class GamesTests
 
 	static void Menu(RuntimePlatform p = RuntimePlatform.WindowsPlayer)
 	{
-		Harness.Start("mainmenu", p, Refuse);
+		Harness.Start("mainmenu", p);
 		Harness.RunUntil(() => Harness.Shows("PLAY!"));
-	}
-
-	// the project's hosts refuse at once (no waiting on name lookups)
-	static void Refuse()
-	{
-		foreach (var h in new[] { "https://config.example/", "https://promos.example/", "https://app-events.example/" })
-			Engine.Redirects.Add((h, "http://127.0.0.1:1/"));
 	}
 
 	// gameoptions -> test1 with the game at this cursor position
@@ -28,7 +21,6 @@ public class GamesTests
 	{
 		Harness.Start("gameoptions", RuntimePlatform.WindowsPlayer, () =>
 		{
-			Refuse();
 			if (prefs != null) Engine.PrefsFile = prefs;
 			SETTINGS.MainmenuCursorPosition = cursor;
 			if (before != null) before();
@@ -222,7 +214,7 @@ public class GamesTests
 	{
 		var m = typeof(STATE).GetMethod("process_oneframe_results", BindingFlags.NonPublic | BindingFlags.Static);
 		Action<string> results = s => m.Invoke(null, new object[] { s });
-		Harness.Start("credits", RuntimePlatform.WindowsPlayer, () => { Refuse(); SETTINGS.MainmenuCursorPosition = 0; });
+		Harness.Start("credits", RuntimePlatform.WindowsPlayer, () => SETTINGS.MainmenuCursorPosition = 0);
 		var ski = dispatcher1.currentgame;
 		results("keylabel:9,x;keylabel:5;motion8:123;setpalette:ABC;fps:x;err:bad;log:note;url:http://u.example/;playing:1;snd:game_over");
 		Assert.True(Harness.Said("error: Failed parsing keylabel"));

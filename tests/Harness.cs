@@ -14,6 +14,7 @@ using Xunit;
 public static class Harness
 {
 	public static readonly List<string> Lines = new List<string>();
+	public static readonly string[] Hosts = { "https://config.example/", "https://promos.example/", "https://app-events.example/" };
 
 	static Harness() { Scenes.Register(); }
 
@@ -25,6 +26,8 @@ public static class Harness
 		Engine.Output = Lines.Add;
 		Engine.Platform = platform;
 		ResetGameStatics();
+		// the project's hosts refuse at once (no name lookups); LocalServer.Redirect() puts itself first
+		foreach (var h in Hosts) Engine.Redirects.Add((h, "http://127.0.0.1:1/"));
 		if (before != null) before();
 		Engine.LoadScene(scene);
 	}
@@ -110,9 +113,7 @@ public sealed class LocalServer : IDisposable
 	// points the project's hosts at this server
 	public void Redirect()
 	{
-		Engine.Redirects.Add(("https://config.example/", Prefix + "config/"));
-		Engine.Redirects.Add(("https://promos.example/", Prefix + "promos/"));
-		Engine.Redirects.Add(("https://app-events.example/", Prefix + "events/"));
+		foreach (var h in Harness.Hosts) Engine.Redirects.Insert(0, (h, Prefix + h.Substring(8).Split('.')[0] + "/"));
 	}
 
 	void Serve()
