@@ -43,18 +43,22 @@ public class NetworkTests
 	[Fact]
 	public void CreditsShowTheCreditsTextAndLeadBackToOptions()
 	{
-		Harness.Start("options");
+		Harness.Start("options", RuntimePlatform.IPhonePlayer);
 		Harness.Run(2);
 		Harness.Click("CREDITS");
 		Harness.Run(1);
 		Assert.Equal("credits", Application.loadedLevelName);
 		Assert.True(Harness.Shows("Games by FENVOLIX."));
+		Assert.Equal(ColorSchemes.GetBG(), Camera.main.backgroundColor);
 		Harness.Click("BACK");
 		Assert.Equal("options", Application.loadedLevelName);
 		Harness.Press(KeyCode.C);
 		Assert.Equal("credits", Application.loadedLevelName);
 		Harness.Press(KeyCode.Escape);
 		Assert.Equal("options", Application.loadedLevelName);
+		Harness.Run(1);
+		Harness.Click("BACK");
+		Assert.Equal("mainmenu", Application.loadedLevelName);
 	}
 
 	[Fact]

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-// attach to a screen to make the Escape key (or DoEscape) go back to 'destination'.
+// attach to a screen to make the Escape key, its BACK button (or DoEscape) go back to 'destination'.
 // attaching resets it to the main menu; a screen that wants another sets it after attaching.
 public class Escape : MonoBehaviour {
 	public static string destination = "mainmenu";
@@ -18,5 +18,9 @@ public class Escape : MonoBehaviour {
 		if (Input.GetKeyDown(KeyCode.Escape)) {
 			DoEscape();
 		}
+	}
+
+	void OnGUI() {
+		mainmenu.OnGUI_Back(DoEscape);
 	}
 }

@@ -7,13 +7,8 @@ public class credits : MonoBehaviour
 	{
 		gameObject.AddComponent<Escape>();
 		Escape.destination = "options";
+		ColorSchemes.SetCameraBackground(SETTINGS.BGColorNo);
 		CreditsReader.Create();
-	}
-
-	void GoBack()
-	{
-		AUDIO.PlayAccept();
-		Application.LoadLevel("options");
 	}
 
 	void OnGUI()
@@ -23,7 +18,5 @@ public class credits : MonoBehaviour
 
 		r = MR.SR(0.05f, 0.12f, 0.9f, 0.86f);
 		GUI.Label(r, CreditsReader.Text, OurStyles.LABELULX(16));
-
-		mainmenu.OnGUI_Back(GoBack);
 	}
 }
