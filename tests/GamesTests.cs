@@ -104,6 +104,10 @@ public class GamesTests
 		before = AttractMode.ps.t2d.GetPixels32();
 		Harness.Run(30);
 		Assert.Equal(before, AttractMode.ps.t2d.GetPixels32());
+		Harness.Press(KeyCode.D);
+		Harness.Press(KeyCode.DownArrow);   // Pop Flies, whose demo is started with a typed Return
+		Harness.Press(KeyCode.Return, 30);
+		Assert.True(Application.loadedLevelName == "test1" && !STATE.playing);   // the game waits at its title
 	}
 
 	[Fact]
@@ -169,8 +173,8 @@ public class GamesTests
 		Assert.True(SETTINGS.VolumeLevel == AudioVolumeLevel.OFF && Harness.Shows("AUDIO:\nOFF"));
 		Harness.Click("CHEATS");
 		Harness.Run(2);
-		Harness.Click("Three more skiers");
-		Assert.True(Harness.Said("cheat L used"));
+		Harness.Click("Slow motion");
+		Assert.True(Harness.Said("cheat S used") && dispatcher1.currentgame.fps == 15);
 		Harness.Click("DONE");
 		Harness.Run();
 		Assert.True(Harness.Shows("RESET") && !STATE.running);
@@ -182,10 +186,12 @@ public class GamesTests
 		Assert.False(Harness.Shows("CONFIRM"));
 		Harness.Click("RESET");
 		Harness.Run();
+		Harness.Lines.Clear();
 		Harness.Click("CONFIRM");
 		Harness.Run();
 		Assert.True(STATE.running && !Harness.Shows("GAME PAUSED"));
 		Harness.Seconds(0.6f);
+		Assert.True(Harness.Said("sound: game_start") && dispatcher1.currentgame.fps == 30);   // the restarted game's own results
 		Harness.Press(KeyCode.Escape);
 		Harness.Click("SUSPEND");
 		Assert.Equal("mainmenu", Application.loadedLevelName);

@@ -69,7 +69,9 @@ public class ScreensTests
 
 		Harness.Start("test1", RuntimePlatform.Android);
 		Harness.Run(3);
-		Harness.Press(KeyCode.Escape);
+		Engine.Tap(new Vector2(100, 200), new Vector2(240, 200), new Vector2(400, 200));   // the first finger where CONTROLS comes
+		Harness.Run(3);
+		Assert.True(Harness.Shows("RESUME"));   // the pause menu, not the controls its button opens
 		var game = dispatcher1.currentgame;
 		int pref = game.CurrentControlSchemeNo;
 		Assert.Equal("lr1", ControlSchemes.allschemes[pref].name);
@@ -93,6 +95,7 @@ public class ScreensTests
 
 		Harness.Press(KeyCode.Escape);   // resume, then pause again
 		Harness.Seconds(0.6f);
+		Assert.False(STATE.playing);   // the game at its title wins over the controls preview
 		Harness.Press(KeyCode.Escape);
 		Click("CONTROLS");
 		Click("Next");
@@ -224,7 +227,7 @@ public class ScreensTests
 		Assert.True(Harness.Shows("Debug Mode Enabled"));
 		Engine.ReleaseKey(KeyCode.U);
 		Harness.Run(1);
-		Engine.Touch(new Vector2(10, 10), new Vector2(20, 20), new Vector2(30, 30));
+		Engine.Touch(new Vector2(600, 400), new Vector2(620, 420), new Vector2(640, 440));   // away from BACK
 		Harness.Seconds(2.1f);
 		Assert.False(STATE.DebugModeEnabled);   // toggled back
 		Engine.ReleaseTouches();
@@ -309,9 +312,9 @@ public class ScreensTests
 	[Fact]
 	public void EscapeGoesToTheMainMenuUnlessTheScreenSetsAnotherAfterAttaching()
 	{
-		Harness.Start("unlockgame", before: () => Escape.destination = "credits");
+		Harness.Start("unlockgame", RuntimePlatform.IPhonePlayer, () => Escape.destination = "credits");
 		Harness.Run(2);
-		Harness.Press(KeyCode.Escape);
+		Click("BACK");   // Escape's own button, for phones without an Escape key
 		Assert.Equal("mainmenu", Application.loadedLevelName);
 	}
 

@@ -89,7 +89,9 @@ namespace UnityEngine
 
         static readonly Stack<(Vector2 offset, Rect clip)> clips = new Stack<(Vector2, Rect)>();
         static Vector2 offset;
-        static Vector2? click;   // this frame's click release, as a GUI point, until a button takes it
+        static Vector2? press, click;   // this frame's mouse-down and click release, as GUI points, until a button takes it
+        static int buttons;             // buttons drawn so far this frame
+        static (int n, string text)? hot;   // the button the mouse (or first finger) went down on: only it can be clicked
         static List<DrawnItem> items = new List<DrawnItem>();
 
         static Rect ToScreen(Rect r)
@@ -115,7 +117,11 @@ namespace UnityEngine
             var item = new DrawnItem { Kind = kind, Rect = r, Text = text, Color = color, Depth = depth };
             if (kind == "texture") item.With(image);
             items.Add(item);
-            if (kind != "button" || click == null || !r.Contains(click.Value) || (clipped && !clip.Contains(click.Value))) return false;
+            if (kind != "button") return false;
+            bool In(Vector2? p) => p != null && r.Contains(p.Value) && (!clipped || clip.Contains(p.Value));
+            var id = (buttons++, text);
+            if (In(press)) { hot = id; press = null; }
+            if (!In(click) || hot != id) return false;
             click = null;
             return true;
         }
@@ -124,7 +130,11 @@ namespace UnityEngine
         {
             items = new List<DrawnItem>();
             clips.Clear(); offset = Vector2.zero;
-            click = Input.GetMouseButtonUp(0) ? new Vector2(Input.mousePosition.x, Screen.height - Input.mousePosition.y) : (Vector2?)null;
+            var at = new Vector2(Input.mousePosition.x, Screen.height - Input.mousePosition.y);
+            if (Input.GetMouseButtonDown(0)) hot = null;
+            press = Input.GetMouseButtonDown(0) ? at : (Vector2?)null;
+            click = Input.GetMouseButtonUp(0) ? at : (Vector2?)null;
+            buttons = 0;
         }
         internal static void BeginBehaviour() { color = Color.white; matrix = Matrix4x4.identity; depth = 0; clips.Clear(); offset = Vector2.zero; }
         internal static List<DrawnItem> EndFrame() => items;

@@ -41,7 +41,7 @@ static Game games[NGAMES], *G = games;
 static int keys, prevkeys, press, uni, tx, ty, touch, prevtouch, tap, afresh[4];
 static float analog[4];
 static unsigned char fb[W * H];
-static char out[4096];
+static char out[4096], later[4096];	/* later: RESET's results, handed on with the next ONEFRAME */
 static int outn;
 
 /* ---- results ---- */
@@ -437,7 +437,6 @@ static void begin(void)
 	G->lives = d->lives;
 	G->fps = d->fps;
 	d->start();
-	add("playing:1");
 	add("fps:%d", G->fps);
 	add("snd:game_start");
 	add("appevent:startgame/sku:%s", d->sku);
@@ -468,6 +467,7 @@ static void reset(int fresh)
 {
 	const Def *d = G->d;
 	int hi = G->hi, res = G->res;
+	uni = 0;	/* a character no frame has read is not the next game's */
 	if (!fresh && G->mode == PLAY) { begin(); return; }	/* back to the start of the game */
 	memset(G, 0, sizeof *G);
 	G->d = d;
@@ -496,6 +496,7 @@ static void oneframe(void)
 		d->frame();
 		if (G->lives <= 0) over();
 	} else if (G->t > 3 * G->fps || (G->t > G->fps && (press & FIRE1 || uni == 13))) leave(TITLE);
+	add("playing:%d", G->mode == PLAY);
 	uni = 0;
 	prevkeys = keys;
 	prevtouch = touch;
@@ -540,7 +541,10 @@ const char *entrypoint(int op, int arg)
 		G = &games[arg];
 		add("gameno:%d", arg);
 		break;
-	case RESET: reset(arg == 1); break;
+	case RESET:
+		reset(arg == 1);
+		if (arg != 1) { strcpy(later, out); outn = 0; out[0] = 0; }
+		break;
 	case GETAPPNAME: add("appname:%s", d->name); break;
 	case GETRESOLUTIONS:
 		add("Palm:%d,%d", d->res[0], d->res[1]);
@@ -593,7 +597,11 @@ const char *entrypoint(int op, int arg)
 		else add("touch:");
 		break;
 	case ANALOG: add("analog:%.3f", arg >= 0 && arg < 4 ? analog[arg] : 0.0f); break;
-	case ONEFRAME: oneframe(); break;
+	case ONEFRAME:
+		add("%s", later);
+		later[0] = 0;
+		oneframe();
+		break;
 	case 0: break;
 	default: add("err:unknown op %d", op); break;
 	}
