@@ -131,8 +131,8 @@ namespace UnityEngine
             items = new List<DrawnItem>();
             clips.Clear(); offset = Vector2.zero;
             var at = new Vector2(Input.mousePosition.x, Screen.height - Input.mousePosition.y);
-            if (Input.GetMouseButtonDown(0)) hot = null;
             press = Input.GetMouseButtonDown(0) ? at : (Vector2?)null;
+            if (press != null) hot = null;
             click = Input.GetMouseButtonUp(0) ? at : (Vector2?)null;
             buttons = 0;
         }

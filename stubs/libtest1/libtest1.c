@@ -445,10 +445,7 @@ static void begin(void)
 
 static void leave(int mode)
 {
-	if (G->mode == PLAY) {
-		add("playing:0");
-		if (G->d->motion8) add("motion8:");
-	}
+	if (G->mode == PLAY && G->d->motion8) add("motion8:");
 	G->mode = mode;
 	G->t = 0;
 }
@@ -588,7 +585,7 @@ const char *entrypoint(int op, int arg)
 		break;
 	case LOSE:
 		leave(TITLE);
-		if (!outn) add("playing:0");
+		add("playing:0");
 		break;
 	case UNICODE: uni = arg; break;
 	case HARDKEYS: keys = arg; break;
