@@ -131,6 +131,9 @@ public class GamesTests
 			Assert.False(STATE.playing);
 			Harness.Press(KeyCode.Return, 4);
 			Assert.True(STATE.playing && Harness.Said("sound: game_start"));
+			Engine.Focus(true);	// back to the window: the game goes on
+			Harness.Run(2);
+			Assert.True(STATE.playing && Application.loadedLevelName == "test1");
 			Engine.HoldKey(KeyCode.LeftArrow);	// into the left lane, where the traffic comes
 			Harness.RunUntil(() => !STATE.playing);
 			Engine.ReleaseKey(KeyCode.LeftArrow);
@@ -149,6 +152,9 @@ public class GamesTests
 			Play(1, prefs);	// a second run of the program
 			Assert.Equal(2, Statistics.GetNumLaunches("truk"));
 			Assert.Equal(saved, dispatcher1.entrypoint(D1OP.GETDATA, 0));
+			Engine.Focus(false);	// the window loses focus: suspended to the game list
+			Harness.Run(2);
+			Assert.Equal("mainmenu", Application.loadedLevelName);
 		}
 		finally { File.Delete(prefs); }
 	}

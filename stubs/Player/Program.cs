@@ -26,6 +26,7 @@ commands (one a line; points are GUI points: x right, y down from the top left; 
   touch X Y [X Y ...]    fingers down and held (runs 1 frame)
   move X Y [X Y ...]     held fingers move there, in order (the mouse if no finger is held) (runs 1 frame)
   untouch                held fingers come up (runs 1 frame)
+  focus on|off           the window gains or loses focus: OnApplicationFocus (runs 1 frame)
   draw                   print what the last frame drew: renderers the camera sees (mesh), GUI labels, buttons and
                          textures with their rects (x,y wxh), UI texts
   help | quit
@@ -102,6 +103,7 @@ printed as it happens: log:, warning:, error:, scene:, sound:, url:, social:, sc
                 Engine.Frame();
                 break;
             case "untouch": Engine.ReleaseTouches(); Engine.Frame(); break;
+            case "focus": Engine.Focus(rest.Trim().ToLowerInvariant() == "on"); Engine.Frame(); break;
             case "draw": Engine.Print(Engine.Describe().TrimEnd('\n')); break;
             case "help": Console.WriteLine(Usage); break;
             case "quit": return false;

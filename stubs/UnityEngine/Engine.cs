@@ -18,7 +18,8 @@
 // Input, seen from the next frame on: PressKey(k) (down one frame, up the next), HoldKey(k), ReleaseKey(k),
 //   TypeText(s) (one character of Input.inputString a frame), Click(x, y) (GUI point, y down: mouse down one frame, up
 //   the next, when GUI.Button takes it), MoveMouse(x, y), Tap(points) (fingers down one frame, up the next), Touch(points)
-//   (fingers held), MoveTouches(points) (held fingers, in order), ReleaseTouches(). Finger 0 also drives the mouse.
+//   (fingers held), MoveTouches(points) (held fingers, in order), ReleaseTouches(), Focus(b) (the window gains or loses
+//   focus: OnApplicationFocus(b)). Finger 0 also drives the mouse.
 // QuitRequested: Application.Quit was called (that frame ends with Shutdown()). Shutdown(): OnApplicationQuit, every
 //   object destroyed (OnDestroy), PlayerPrefs saved. Reset(): for tests: forget everything at once (no callbacks; old
 //   objects compare as destroyed), settings back to the defaults; Scenes stay registered.
@@ -183,6 +184,7 @@ namespace UnityEngine
             var held = Input.fingers.Where(f => f.phase != TouchPhase.Ended).ToList();
             for (int i = 0; i < points.Length && i < held.Count; i++) held[i].pos = Input.ToScreen(points[i]);
         });
+        public static void Focus(bool hasFocus) => Input.pending.Add(() => { foreach (var b in Running()) Call(b, "OnApplicationFocus", hasFocus); });
         public static void ReleaseTouches() => Input.pending.Add(() => { foreach (var f in Input.fingers) f.phase = TouchPhase.Ended; });
 
         internal static string Redirect(string url)
@@ -199,17 +201,17 @@ namespace UnityEngine
         internal static void Added(MonoBehaviour b) { behaviours.Add(b); Call(b, "Awake"); }
 
         static readonly Dictionary<(Type, string), MethodInfo> messages = new Dictionary<(Type, string), MethodInfo>();
-        static object Call(MonoBehaviour b, string message)
+        static object Call(MonoBehaviour b, string message, params object[] args)
         {
             var type = b.GetType();
             if (!messages.TryGetValue((type, message), out var m))
             {
                 for (var t = type; m == null && t != typeof(MonoBehaviour); t = t.BaseType)
-                    m = t.GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
+                    m = t.GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, args.Select(a => a.GetType()).ToArray(), null);
                 messages[(type, message)] = m;
             }
             if (m == null || b.destroyed) return null;
-            try { return m.Invoke(b, null); }
+            try { return m.Invoke(b, args); }
             catch (TargetInvocationException e) { Report(e.InnerException, type.Name + "." + message); return null; }
         }
 

@@ -175,6 +175,7 @@ public class PresentationSurface : MonoBehaviour
 				Rect rr = r;
 				if (width == 512) rr.width *= 0.5f;
 				if (width == 320) rr.width *= 0.8f;
+				rr.x += i * rr.width;
 				rr.height = rr.width;
 				GUI.DrawTexture(rr,t2d_mains256[i]);
 			}

@@ -49,7 +49,8 @@ public static class ProductConfiguration {
 				if (ok) {
 					switch (restLabel) {
 						case "enable":
-							skus.Add(restValue);
+							if (!skus.Contains(restValue))
+								skus.Add(restValue);
 							break;
 						case "disable":
 							if (skus.Contains(restValue)) 
