@@ -56,7 +56,7 @@ public class VAButton : MonoBehaviour {
 	}
 
 	void OnGUI() {
-		GUI.depth = -200;
+		GUI.depth = (int)GUIDepth.GAME_CONTROLS;
 		GUI.color = new Color(1f, 1f, 1f, 0.25f);
 		GUI.DrawTexture(r_downable, LAZY.t2d_rect_rounded25);
 		GUI.color = Color.gray;
