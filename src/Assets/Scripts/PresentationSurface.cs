@@ -21,7 +21,7 @@ public class PresentationSurface : MonoBehaviour
 	public static void FillWithNoise(Texture2D t2d) {
 		var colors = t2d.GetPixels32();
 		for (int i = 0; i < colors.Length; i++) {
-			colors[i] = new Color32((byte)UnityEngine.Random.Range(0,256),(byte)UnityEngine.Random.Range(0,256),(byte)UnityEngine.Random.Range(0,256),(byte)255);
+			colors[i] = new Color32((byte)UnityEngine.Random.Range(0,256),(byte)UnityEngine.Random.Range(0,256),(byte)UnityEngine.Random.Range(0,256),255);
 		}
 		t2d.SetPixels32(colors);
 		t2d.Apply();
