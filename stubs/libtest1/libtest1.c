@@ -1,5 +1,5 @@
 /* Plain stand-in for the native games library (libtest1), which dispatcher1 loads.
- * Four small games behind the D1OP protocol of src/Assets/interop/d1.cs: ski, truk, pop and lander.
+ * Four small games behind the D1OP protocol of src/Assets/interop/D1OP.cs: ski, truk, pop and lander.
  * A game is computed from its input alone (its randomness comes from a seed that RESET sets), draws
  * into a 160x160 indexed frame, and reports what happens as "key:value;key:value" results.
  * Exports: entrypoint(op,arg), gameinfo(gameno), setanalog(channel,value), settouch(x,y,down),
