@@ -5,7 +5,7 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-// Jobs 2, 3, 5, 6 and the second half of 17: main menu, attract mode, playing a game, the pause menu, test1rendercolor.
+// Main menu, attract mode, playing a game, the pause menu, test1rendercolor.
 public class GamesTests
 {
 	static readonly Color32 SkiBG = new Color32(0xF4, 0xF8, 0xFF, 255), TrukBG = new Color32(0x2E, 0x7D, 0x32, 255);

@@ -3,8 +3,8 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Jobs 2 (messages of the day), 9 (credits), 12 (remote configuration), 13 (promotions), 14 (analytics),
-// 15 (leaderboards) and the rules they rest on.
+// Messages of the day, credits, remote configuration, promotions, analytics and leaderboards, and the
+// rules they rest on.
 public class NetworkTests
 {
 	const string ConfigFile = "config/kurtmaster2d/config.txt";
